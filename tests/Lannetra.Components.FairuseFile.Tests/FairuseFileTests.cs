@@ -2,7 +2,6 @@ namespace Valvavel.MelnoZa.Tests
 {
     using System;
     using System.IO;
-    using System.Linq;
     using System.Xml;
     using System.Xml.Linq;
     using Xunit;
